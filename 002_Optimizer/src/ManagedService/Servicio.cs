@@ -14,6 +14,7 @@ namespace ManagedService
     {
         private static Servicio _instance;
 
+        // Held for the service's life: a collected IconPowerButton would stop its thread.
         private IconPowerButton _powerButton;
 
         private Servicio()
