@@ -1,11 +1,13 @@
 /* Stand-in for the device's cellcore, for running the Optimizer on a desktop: the line's
- * general information, with the device's identity taken from DEVICE_* environment variables. */
+ * general information, with the device's identity taken from DEVICE_* environment variables;
+ * with none of them set the radio is off and the call fails, leaving the buffer as it was. */
 #include <iconv.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
 
 #define FIXED_SIZE 52
+#define LINEERR_OPERATIONFAILED 0x80000048
 
 static const char *const variables[5] = {
     "DEVICE_MANUFACTURER", "DEVICE_MODEL", "DEVICE_REVISION",
@@ -37,6 +39,8 @@ int32_t lineGetGeneralInfo(void *hLine, uint32_t *info)
             sizes[i] = to_utf16(value, strings[i], sizeof strings[i]);
         needed += sizes[i];
     }
+    if (needed == FIXED_SIZE)
+        return (int32_t)LINEERR_OPERATIONFAILED;
     memset(info + 1, 0, FIXED_SIZE - sizeof *info);
     info[1] = needed;
     if (info[0] >= needed) {

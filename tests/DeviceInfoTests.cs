@@ -21,6 +21,15 @@ namespace Optimizer.Tests
             Assert.Equal("2.1", info.Revision);
             Assert.Null(info.SerialNumber);
             Assert.Equal("555", info.SubscriberID);
+
+            // With the radio off the first general-info call fails and every value stays null.
+            foreach (string name in new[] { "DEVICE_MANUFACTURER", "DEVICE_MODEL", "DEVICE_REVISION", "DEVICE_SUBSCRIBER_NUMBER" })
+                Environment.SetEnvironmentVariable(name, null);
+            info = new DeviceInfo();
+            Assert.Null(info.Manufacture);
+            Assert.Null(info.Model);
+            Assert.Null(info.Revision);
+            Assert.Null(info.SubscriberID);
         }
     }
 }

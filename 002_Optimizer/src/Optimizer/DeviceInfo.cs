@@ -44,8 +44,8 @@ namespace Optimizer
         }
 
         /// <summary>
-        /// Every failure path returns early, so the line and the TAPI instance are only closed and
-        /// shut down when all steps succeed.
+        /// Every failure path returns early, closing the line and shutting the TAPI instance down
+        /// first, as the last steps do when all succeed.
         /// </summary>
         private void GetDeviceInfo()
         {
@@ -74,12 +74,18 @@ namespace Optimizer
             // version is used by lineOpen.
             result = NativeTapi.lineNegotiateAPIVersion( m_hLineApp, 0, dwAPILowVersion, dwAPIHighVersion, out negotiatedVersion, out extensionID);
             if (result != 0)
+            {
+                NativeTapi.lineShutdown(m_hLineApp);
                 return;
+            }
 
             IntPtr hLine = IntPtr.Zero;
             result = NativeTapi.lineOpen(m_hLineApp, 0, out hLine,negotiatedVersion,0,IntPtr.Zero, (int)0x00000002, (int)0x00000004, IntPtr.Zero);
             if (result != 0)
+            {
+                NativeTapi.lineShutdown(m_hLineApp);
                 return;
+            }
 
             // The buffer's first DWORD must hold its own total size, so the native call knows how
             // much it may write.
@@ -90,8 +96,14 @@ namespace Optimizer
                 bytes[i] = bytes1[i];
 
             // This first call uses a buffer sized to the bare structure only to learn dwNeededSize
-            // at offset 4; its result is not checked.
+            // at offset 4; if it fails, that field was never filled in.
             result = NativeTapi.lineGetGeneralInfo(hLine, bytes);
+            if (result != 0)
+            {
+                NativeTapi.lineClose(hLine);
+                NativeTapi.lineShutdown(m_hLineApp);
+                return;
+            }
 
             // The buffer is reallocated to the needed size, e.g. 52 header bytes plus the strings,
             // and the size is written into the first DWORD again.
@@ -103,7 +115,11 @@ namespace Optimizer
 
             result = NativeTapi.lineGetGeneralInfo(hLine, bytes);
             if (result != 0)
+            {
+                NativeTapi.lineClose(hLine);
+                NativeTapi.lineShutdown(m_hLineApp);
                 return;
+            }
 
             int stringSize;
             int stringOffset;

@@ -21,9 +21,9 @@ namespace Intermec.UK.SampleCode
         {
             get
             {
-                // uint.MaxValue is the fallback when the value is absent, so it maps to Default
-                // rather than to a real state.
-                uint suspendType = Convert.ToUInt32(Microsoft.Win32.Registry.GetValue(PWRBUTTON_REG_KEY, PWRBUTTON_REG_SUSPEND, uint.MaxValue));
+                // uint.MaxValue is the fallback when the value or its key is absent, so it maps to
+                // Default rather than to a real state; a DWORD comes back as an int, taken bit for bit.
+                uint suspendType = unchecked((uint)Convert.ToInt64(Microsoft.Win32.Registry.GetValue(PWRBUTTON_REG_KEY, PWRBUTTON_REG_SUSPEND, uint.MaxValue) ?? uint.MaxValue));
                 switch (suspendType)
                 {
                     case POWER_STATE_DISABLED:
