@@ -44,8 +44,8 @@ namespace Optimizer
         }
 
         /// <summary>
-        /// Every failure path returns early, closing the line and shutting the TAPI instance down
-        /// first, as the last steps do when all succeed.
+        /// Every failure path returns early, first closing the line and shutting down the TAPI
+        /// instance that are open by then, as the last steps do when all succeed.
         /// </summary>
         private void GetDeviceInfo()
         {
