@@ -49,8 +49,8 @@ namespace Optimizer
         /// </summary>
         private void GetDeviceInfo()
         {
-            IntPtr m_hLineApp;
-            int m_numDevs;
+            IntPtr hLineApp;
+            int numDevs;
             int dwAPIVersion = 0x00020000;
 
             LINEINITIALIZEEXPARAMS param = new LINEINITIALIZEEXPARAMS();
@@ -61,7 +61,7 @@ namespace Optimizer
             param.hEvent = IntPtr.Zero;
             param.hCompletionPort = IntPtr.Zero;
 
-            int result = NativeTapi.lineInitializeEx(out m_hLineApp, IntPtr.Zero, IntPtr.Zero, null, out m_numDevs, ref dwAPIVersion, ref param);
+            int result = NativeTapi.lineInitializeEx(out hLineApp, IntPtr.Zero, IntPtr.Zero, null, out numDevs, ref dwAPIVersion, ref param);
             if (result != 0) 
                 return;
 
@@ -72,18 +72,18 @@ namespace Optimizer
 
             // Accepts any version from 0x00010004 up to 0x00020000 for device 0; the agreed
             // version is used by lineOpen.
-            result = NativeTapi.lineNegotiateAPIVersion( m_hLineApp, 0, dwAPILowVersion, dwAPIHighVersion, out negotiatedVersion, out extensionID);
+            result = NativeTapi.lineNegotiateAPIVersion( hLineApp, 0, dwAPILowVersion, dwAPIHighVersion, out negotiatedVersion, out extensionID);
             if (result != 0)
             {
-                NativeTapi.lineShutdown(m_hLineApp);
+                NativeTapi.lineShutdown(hLineApp);
                 return;
             }
 
             IntPtr hLine = IntPtr.Zero;
-            result = NativeTapi.lineOpen(m_hLineApp, 0, out hLine,negotiatedVersion,0,IntPtr.Zero, (int)0x00000002, (int)0x00000004, IntPtr.Zero);
+            result = NativeTapi.lineOpen(hLineApp, 0, out hLine,negotiatedVersion,0,IntPtr.Zero, 0x00000002, 0x00000004, IntPtr.Zero);
             if (result != 0)
             {
-                NativeTapi.lineShutdown(m_hLineApp);
+                NativeTapi.lineShutdown(hLineApp);
                 return;
             }
 
@@ -91,9 +91,9 @@ namespace Optimizer
             // much it may write.
             int lineInfoSize = Marshal.SizeOf(typeof(LINEGENERALINFO));
             byte[] bytes = new byte[lineInfoSize];
-            byte[] bytes1 = BitConverter.GetBytes(lineInfoSize);
-            for (int i = 0; i < bytes1.Length; i++)
-                bytes[i] = bytes1[i];
+            byte[] sizeBytes = BitConverter.GetBytes(lineInfoSize);
+            for (int i = 0; i < sizeBytes.Length; i++)
+                bytes[i] = sizeBytes[i];
 
             // This first call uses a buffer sized to the bare structure only to learn dwNeededSize
             // at offset 4; if it fails, that field was never filled in.
@@ -101,7 +101,7 @@ namespace Optimizer
             if (result != 0)
             {
                 NativeTapi.lineClose(hLine);
-                NativeTapi.lineShutdown(m_hLineApp);
+                NativeTapi.lineShutdown(hLineApp);
                 return;
             }
 
@@ -109,15 +109,15 @@ namespace Optimizer
             // and the size is written into the first DWORD again.
             int totalSize = BitConverter.ToInt32(bytes, 4);
             bytes = new byte[totalSize];
-            bytes1 = BitConverter.GetBytes(totalSize);
-            for (int i = 0; i < bytes1.Length; i++)
-                bytes[i] = bytes1[i];
+            sizeBytes = BitConverter.GetBytes(totalSize);
+            for (int i = 0; i < sizeBytes.Length; i++)
+                bytes[i] = sizeBytes[i];
 
             result = NativeTapi.lineGetGeneralInfo(hLine, bytes);
             if (result != 0)
             {
                 NativeTapi.lineClose(hLine);
-                NativeTapi.lineShutdown(m_hLineApp);
+                NativeTapi.lineShutdown(hLineApp);
                 return;
             }
 
@@ -169,7 +169,7 @@ namespace Optimizer
                 _subscriberID = _subscriberID.Substring(0, _subscriberID.IndexOf('\0'));
             }
             NativeTapi.lineClose(hLine);
-            NativeTapi.lineShutdown(m_hLineApp);
+            NativeTapi.lineShutdown(hLineApp);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Optimizer
 
             [DllImport("coredll")]
             public static extern int lineInitializeEx(
-                            out IntPtr lpm_hLineApp,
+                            out IntPtr lphLineApp,
                             IntPtr hInstance,
                             IntPtr lpfnCallback,
                             string lpszFriendlyAppName,
@@ -208,7 +208,7 @@ namespace Optimizer
 
             [DllImport("coredll")]
             public static extern int lineNegotiateAPIVersion(
-                            IntPtr m_hLineApp,
+                            IntPtr hLineApp,
                             int dwDeviceID,
                             int dwAPILowVersion,
                             int dwAPIHighVersion,
@@ -217,7 +217,7 @@ namespace Optimizer
 
             [DllImport("coredll")]
             public static extern int lineOpen(
-                            IntPtr m_hLineApp,
+                            IntPtr hLineApp,
                             int dwDeviceID,
                             out IntPtr lphLine,
                             int dwAPIVersion,
@@ -229,7 +229,7 @@ namespace Optimizer
 
             [DllImport("coredll")]
             public static extern int lineShutdown(
-                            IntPtr m_hLineApp);
+                            IntPtr hLineApp);
         }
 
         #region structures
