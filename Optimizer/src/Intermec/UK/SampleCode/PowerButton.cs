@@ -79,21 +79,21 @@ namespace Intermec.UK.SampleCode
         /// </summary>
         private static bool NotifyPowerButtonDriver()
         {
-            IntPtr selfSignalEvent = IntPtr.Zero;
-            bool selfSignalEventCreated = false;
-            const uint ConstEventAllAccess = 0x1F0003;
-            const uint ConstEventSet = 3;
-            selfSignalEvent = Win32Api.OpenEvent(ConstEventAllAccess, 0, "ITC_POWERBUTTON_REG_CHANGE");
-            if (selfSignalEvent != IntPtr.Zero)
+            IntPtr regChangeEvent = IntPtr.Zero;
+            bool eventSet = false;
+            const uint EVENT_ALL_ACCESS = 0x1F0003;
+            const uint EVENT_SET = 3;
+            regChangeEvent = Win32Api.OpenEvent(EVENT_ALL_ACCESS, 0, "ITC_POWERBUTTON_REG_CHANGE");
+            if (regChangeEvent != IntPtr.Zero)
             {
-                if (Win32Api.EventModify(selfSignalEvent, ConstEventSet) != 0)
+                if (Win32Api.EventModify(regChangeEvent, EVENT_SET) != 0)
                 {
-                    selfSignalEventCreated = true;
+                    eventSet = true;
                 }
                 // The handle is closed whether or not setting the event succeeded.
-                Win32Api.CloseHandle(selfSignalEvent);
+                Win32Api.CloseHandle(regChangeEvent);
             }
-            return selfSignalEventCreated;
+            return eventSet;
         }
     }
 }
