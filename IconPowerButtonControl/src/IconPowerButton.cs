@@ -8,7 +8,7 @@ namespace IconPowerButtonControl
 	{
 		public delegate bool OnIkonStandby();
 
-		public IconPowerButton.OnIkonStandby ikonStandbyCallback;
+		public OnIkonStandby ikonStandbyCallback;
 
 		private Thread eventThread;
 
